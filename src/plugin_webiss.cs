@@ -275,7 +275,7 @@ namespace plugins
                 {
                     if (recebido)
                     {
-                        resposta = Rotinas.LoteNaoProcessado();
+                        resposta = LoteNaoProcessado(situacao);
                     }
                 }
                 else
@@ -2161,7 +2161,7 @@ namespace plugins
         /// </summary>
         public string verificaNumeroNfse(string resp, string cnpj)
         {
-            if (!Funcoes.FunGenericas.CarregaParamNumeroNotaPrefeitura(cnpj))
+            if (!CarregaParamNumeroNotaPrefeitura(cnpj))
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
@@ -2171,7 +2171,7 @@ namespace plugins
                 if (nlNumero != null && nlNumero.Count > 0)
                 {
                     string num = nlNumero[0].InnerText;
-                    string number = Funcoes.FunGenericas.retornaNumeroNfse(num);
+                    string number = retornaNumeroNfse(num);
 
                     resp = resp.Replace("<Numero>" + num + "</Numero>", "<Numero>" + number + "</Numero>");
                 }

@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using nfsetipos;
+using plugins;
+using Xunit;
+using cnfr = nfse_webiss_cnfr.xsd;
+
+namespace tests
+{
+    /// <summary>
+    /// Conversões entre os tipos do gateway e os do provedor que não chamam o provedor
+    /// </summary>
+    public class TestesConversao
+    {
+        public TestesConversao()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        public static BeltaroCancelarNfseEnvio Cancelamento(string numero, string cnpj, int codigoMunicipio)
+        {
+            BeltaroCancelarNfseEnvio envio = new BeltaroCancelarNfseEnvio();
+            envio.CancelarNfseEnvio = new CancelarNfseEnvio();
+            envio.CancelarNfseEnvio.Pedido = new tcPedidoCancelamento();
+            envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento = new tcInfPedidoCancelamento();
+            envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.Id = "pedido1";
+            envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.CodigoCancelamento = 1;
+            tcIdentificacaoNfse nfse = new tcIdentificacaoNfse();
+            nfse.Numero = numero;
+            nfse.CpfCnpj = new tcCpfCnpj();
+            nfse.CpfCnpj.Item = cnpj;
+            nfse.InscricaoMunicipal = "12345";
+            nfse.CodigoMunicipio = codigoMunicipio;
+            envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse = nfse;
+            return envio;
+        }
+
+        [Theory]
+        [InlineData(TestesNumeroNfse.CNPJ_N, "2019010012345")]
+        [InlineData(TestesNumeroNfse.CNPJ_S, "2019000012345")]
+        public void ConsultarNfseReescreveONumeroDeEstancia(string cnpj, string esperado)
+        {
+            ConsultarNfseFaixaEnvio envio = new ConsultarNfseFaixaEnvio();
+            envio.Prestador = new tcIdentificacaoPrestador();
+            envio.Prestador.CpfCnpj = new tcCpfCnpj();
+            envio.Prestador.CpfCnpj.Item = cnpj;
+            envio.Prestador.InscricaoMunicipal = "12345";
+            envio.Faixa = new ConsultarNfseFaixaEnvioFaixa();
+            envio.Faixa.NumeroNfseInicial = "2019000012345";
+
+            nfse_webiss_cnfe.xsd.ConsultarNfseEnvio dest = new plugin_webiss().ConverteConsultarNfseEnvio(envio);
+
+            Assert.Equal(esperado, dest.NumeroNfse);
+            Assert.Equal(cnpj, dest.Prestador.Cnpj);
+        }
+
+        [Theory]
+        [InlineData(2802106, "2019010012345")]
+        [InlineData(2800308, "2019000012345")]
+        public void CancelarNfseReescreveONumeroDeEstancia(int codigoMunicipio, string esperado)
+        {
+            nfse_webiss_cane.xsd.CancelarNfseEnvio dest = new plugin_webiss().ConverteCancelarNfseEnvio(
+                Cancelamento("2019000012345", TestesNumeroNfse.CNPJ_N, codigoMunicipio).CancelarNfseEnvio);
+
+            Assert.Equal(esperado, dest.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
+            Assert.Equal(esperado, dest.Pedido.InfPedidoCancelamento.Id);
+            Assert.Equal("1", dest.Pedido.InfPedidoCancelamento.CodigoCancelamento);
+        }
+
+        [Fact]
+        public void CancelarNfseRespostaComConfirmacao()
+        {
+            string resposta = new plugin_webiss().ConverteCancelarNfseRespostaOrig(
+                "<CancelarNfseResposta><Cancelamento><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse><Numero>123</Numero>" +
+                "</IdentificacaoNfse></InfPedidoCancelamento></Pedido></Confirmacao></Cancelamento></CancelarNfseResposta>",
+                Cancelamento("123", TestesNumeroNfse.CNPJ_S, 2800308));
+
+            Assert.Contains("<RetCancelamento><NfseCancelamento versao=\"2.01\"><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse>" +
+                "<Numero>123</Numero><CpfCnpj><Cnpj>44555666000172</Cnpj></CpfCnpj><InscricaoMunicipal>12345</InscricaoMunicipal>" +
+                "<CodigoMunicipio>2800308</CodigoMunicipio></IdentificacaoNfse><CodigoCancelamento>2</CodigoCancelamento>", resposta);
+        }
+
+        [Theory]
+        [InlineData("<CancelarNfseResposta><ListaMensagemRetorno><MensagemRetorno><Codigo>E79</Codigo><Mensagem>Nota já cancelada</Mensagem><Correcao>-</Correcao></MensagemRetorno>" +
+            "<MensagemRetorno><Codigo>E80</Codigo><Mensagem>Outra</Mensagem></MensagemRetorno></ListaMensagemRetorno></CancelarNfseResposta>",
+            "<ListaMensagemRetorno><MensagemRetorno><Codigo>E79</Codigo><Mensagem>Nota já cancelada</Mensagem><Correcao>-</Correcao></MensagemRetorno>" +
+            "<MensagemRetorno><Codigo>E80</Codigo><Mensagem>Outra</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno>")]
+        [InlineData("<CancelarNfseResposta>", "<Codigo>E99</Codigo>")]
+        public void CancelarNfseRespostaComMensagens(string respostaProvedor, string esperado)
+        {
+            string resposta = new plugin_webiss().ConverteCancelarNfseRespostaOrig(respostaProvedor, Cancelamento("123", TestesNumeroNfse.CNPJ_S, 2800308));
+
+            Assert.Contains(esperado, resposta);
+            Assert.DoesNotContain("RetCancelamento", resposta);
+        }
+
+        [Fact]
+        public void ConsultarNfseRespostaComListaNfse()
+        {
+            cnfr.tcInfNfse inf = new cnfr.tcInfNfse();
+            inf.id = "n1";
+            inf.Numero = "202600000000007";
+            inf.CodigoVerificacao = "AB12CD";
+            inf.DataEmissaoRps = new DateTime(2026, 12, 10);
+            inf.Competencia = "202612";
+            inf.Servico = new cnfr.tcDadosServico();
+            inf.Servico.Discriminacao = "Consultoria";
+            inf.Servico.MunicipioPrestacaoServico = 2800308;
+            inf.NaturezaOperacao = 4;
+            inf.TomadorServico = new cnfr.tcDadosTomador();
+            inf.TomadorServico.IdentificacaoTomador = new cnfr.tcIdentificacaoTomador();
+            inf.TomadorServico.IdentificacaoTomador.CpfCnpj = new cnfr.tcCpfCnpj();
+            inf.TomadorServico.IdentificacaoTomador.CpfCnpj.Item = "12345678909";
+            inf.TomadorServico.IdentificacaoTomador.CpfCnpj.ItemElementName = cnfr.ItemChoiceType.Cpf;
+            cnfr.ConsultarNfseResposta orig = new cnfr.ConsultarNfseResposta();
+            orig.Item = new cnfr.ConsultarNfseRespostaListaNfse();
+            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse = new cnfr.tcCompNfse[] { new cnfr.tcCompNfse() };
+            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse = new cnfr.tcNfse();
+            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse.InfNfse = inf;
+
+            ConsultarNfseFaixaResposta dest = new plugin_webiss().ConverteConsultarNfseResposta(orig);
+
+            tcInfNfse nfse = ((ConsultarNfseFaixaRespostaListaNfse)dest.Item).CompNfse[0].Nfse.InfNfse;
+            Assert.Equal("202600000000007", nfse.Numero);
+            Assert.Equal("AB12CD", nfse.CodigoVerificacao);
+            tcInfDeclaracaoPrestacaoServico decl = nfse.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico;
+            Assert.Equal(new DateTime(2026, 12, 1), decl.Competencia);
+            Assert.Equal(5, decl.Servico.ExigibilidadeISS);
+            Assert.Equal(2800308, decl.Servico.CodigoMunicipio);
+            Assert.Equal(ItemChoiceType.Cpf, decl.Tomador.IdentificacaoTomador.CpfCnpj.ItemElementName);
+            Assert.Equal("12345678909", decl.Tomador.IdentificacaoTomador.CpfCnpj.Item);
+        }
+
+        [Fact]
+        public void ConsultarNfseRespostaComMensagens()
+        {
+            cnfr.ConsultarNfseResposta orig = new cnfr.ConsultarNfseResposta();
+            cnfr.ConsultarNfseRespostaListaMensagemRetorno lista = new cnfr.ConsultarNfseRespostaListaMensagemRetorno();
+            lista.MensagemRetorno = new cnfr.tcMensagemRetorno[] { new cnfr.tcMensagemRetorno(), new cnfr.tcMensagemRetorno() };
+            lista.MensagemRetorno[0].Codigo = "E10";
+            lista.MensagemRetorno[0].Mensagem = "NFS-e inexistente";
+            lista.MensagemRetorno[1].Codigo = "E11";
+            lista.MensagemRetorno[1].Mensagem = "Prestador inválido";
+            orig.Item = lista;
+
+            ListaMensagemRetorno dest = (ListaMensagemRetorno)new plugin_webiss().ConverteConsultarNfseResposta(orig).Item;
+
+            Assert.Equal(2, dest.MensagemRetorno.Length);
+            Assert.Equal("E11", dest.MensagemRetorno[1].Codigo);
+            Assert.Equal("Prestador inválido", dest.MensagemRetorno[1].Mensagem);
+        }
+    }
+}
