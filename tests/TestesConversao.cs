@@ -36,8 +36,8 @@ namespace tests
         }
 
         [Theory]
-        [InlineData(TestesNumeroNfse.CNPJ_N, "2019010012345")]
-        [InlineData(TestesNumeroNfse.CNPJ_S, "2019000012345")]
+        [InlineData(TestesNumeroNfse.CNPJ_S, "2019010012345")]
+        [InlineData(TestesNumeroNfse.CNPJ_N, "2019000012345")]
         public void ConsultarNfseReescreveONumeroDeEstancia(string cnpj, string esperado)
         {
             ConsultarNfseFaixaEnvio envio = new ConsultarNfseFaixaEnvio();
