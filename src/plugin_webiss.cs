@@ -127,10 +127,8 @@ namespace plugins
 
             if (timeout > 0)
             {
-                nfse.Timeout = timeout;
-                // The log prints the new value twice, because Timeout has already been assigned on
-                // the line before.
                 Log.WriteLine("Timeout original: " + nfse.Timeout + "; alterado para: " + timeout);
+                nfse.Timeout = timeout;
             }
 
 			// The SOAP call sits outside the try, so transport or SOAP exceptions reach the
@@ -369,8 +367,8 @@ namespace plugins
 
                 if (timeout > 0)
                 {
-                    nfse.Timeout = timeout;
                     Log.WriteLine("Timeout original: " + nfse.Timeout + "; alterado para: " + timeout);
+                    nfse.Timeout = timeout;
                 }
 
                 string resp = nfse.ConsultarLoteRps(CABECALHO, cnpj);
@@ -476,8 +474,8 @@ namespace plugins
 
             if (timeout > 0)
             {
-                nfse.Timeout = timeout;
                 Log.WriteLine("Timeout original: " + nfse.Timeout + "; alterado para: " + timeout);
+                nfse.Timeout = timeout;
             }
 
             string resp = nfse.ConsultarNfsePorRps(CABECALHO, cnpj);
@@ -575,8 +573,8 @@ namespace plugins
 
             if (timeout > 0)
             {
-                nfse.Timeout = timeout;
                 Log.WriteLine("Timeout original: " + nfse.Timeout + "; alterado para: " + timeout);
+                nfse.Timeout = timeout;
             }
 
             string resp = nfse.ConsultarNfse(CABECALHO, cnpj);
@@ -681,8 +679,8 @@ namespace plugins
 
             if (timeout > 0)
             {
-                nfse.Timeout = timeout;
                 Log.WriteLine("Timeout original: " + nfse.Timeout + "; alterado para: " + timeout);
+                nfse.Timeout = timeout;
             }
 
             string resp = nfse.CancelarNfse(CABECALHO, cnpj);
@@ -737,8 +735,8 @@ namespace plugins
 
             if (timeout > 0)
             {
-                nfse.Timeout = timeout;
                 Log.WriteLine("Timeout original: " + nfse.Timeout + "; alterado para: " + timeout);
+                nfse.Timeout = timeout;
             }
 
             string resp = nfse.ConsultarSituacaoLoteRps(CABECALHO, cnpj);
@@ -1374,10 +1372,9 @@ namespace plugins
                     if (xCodigo[0].InnerText == "99999")
                     {
                         Situacao = 2;
-                        // The message index i is used to index xCodigo, but the first Mensagem is
-                        // always taken for the text.
+                        // The message index i picks both the Codigo and the Mensagem.
                         dest.MensagemRetorno[i].Codigo = xCodigo[i].InnerText;
-                        dest.MensagemRetorno[i].Mensagem = xMensagem[0].InnerText;
+                        dest.MensagemRetorno[i].Mensagem = xMensagem[i].InnerText;
                     }
                 }
             }
@@ -1459,14 +1456,13 @@ namespace plugins
                 nfseDest.ValoresNfse.BaseCalculoSpecified = false;
                 nfseDest.ValoresNfse.AliquotaSpecified = false;  
                 nfseDest.ValoresNfse.ValorIssSpecified = false;
-                // Retentions are subtracted only when their Specified flag is false, which is the
-                // reverse of the rule used when sending.
+                // Each retention is subtracted when its Specified flag is set, as when sending.
                 nfseDest.ValoresNfse.ValorLiquidoNfse = nfseOrig.Servico.Valores.ValorServicos -
-                    (nfseOrig.Servico.Valores.ValorPisSpecified ? 0 : nfseOrig.Servico.Valores.ValorPis) -
-                    (nfseOrig.Servico.Valores.ValorCofinsSpecified ? 0 : nfseOrig.Servico.Valores.ValorCofins) -
-                    (nfseOrig.Servico.Valores.ValorInssSpecified ? 0 : nfseOrig.Servico.Valores.ValorInss) -
-                    (nfseOrig.Servico.Valores.ValorIrSpecified ? 0 : nfseOrig.Servico.Valores.ValorIr) -
-                    (nfseOrig.Servico.Valores.ValorCsllSpecified ? 0 : nfseOrig.Servico.Valores.ValorCsll);
+                    (nfseOrig.Servico.Valores.ValorPisSpecified ? nfseOrig.Servico.Valores.ValorPis : 0) -
+                    (nfseOrig.Servico.Valores.ValorCofinsSpecified ? nfseOrig.Servico.Valores.ValorCofins : 0) -
+                    (nfseOrig.Servico.Valores.ValorInssSpecified ? nfseOrig.Servico.Valores.ValorInss : 0) -
+                    (nfseOrig.Servico.Valores.ValorIrSpecified ? nfseOrig.Servico.Valores.ValorIr : 0) -
+                    (nfseOrig.Servico.Valores.ValorCsllSpecified ? nfseOrig.Servico.Valores.ValorCsll : 0);
             }
                 nfseDest.ValorCreditoSpecified = false;
             if (nfseOrig.PrestadorServico != null && nfseOrig.PrestadorServico.Endereco != null)
@@ -1622,11 +1618,11 @@ namespace plugins
                 nfseDest.ValoresNfse.AliquotaSpecified = false;
                 nfseDest.ValoresNfse.ValorIssSpecified = false;
                 nfseDest.ValoresNfse.ValorLiquidoNfse = nfseOrig.Servico.Valores.ValorServicos -
-                    (nfseOrig.Servico.Valores.ValorPisSpecified ? 0 : nfseOrig.Servico.Valores.ValorPis) -
-                    (nfseOrig.Servico.Valores.ValorCofinsSpecified ? 0 : nfseOrig.Servico.Valores.ValorCofins) -
-                    (nfseOrig.Servico.Valores.ValorInssSpecified ? 0 : nfseOrig.Servico.Valores.ValorInss) -
-                    (nfseOrig.Servico.Valores.ValorIrSpecified ? 0 : nfseOrig.Servico.Valores.ValorIr) -
-                    (nfseOrig.Servico.Valores.ValorCsllSpecified ? 0 : nfseOrig.Servico.Valores.ValorCsll);
+                    (nfseOrig.Servico.Valores.ValorPisSpecified ? nfseOrig.Servico.Valores.ValorPis : 0) -
+                    (nfseOrig.Servico.Valores.ValorCofinsSpecified ? nfseOrig.Servico.Valores.ValorCofins : 0) -
+                    (nfseOrig.Servico.Valores.ValorInssSpecified ? nfseOrig.Servico.Valores.ValorInss : 0) -
+                    (nfseOrig.Servico.Valores.ValorIrSpecified ? nfseOrig.Servico.Valores.ValorIr : 0) -
+                    (nfseOrig.Servico.Valores.ValorCsllSpecified ? nfseOrig.Servico.Valores.ValorCsll : 0);
             }
             nfseDest.ValorCreditoSpecified = false;
             if (nfseOrig.PrestadorServico != null && nfseOrig.PrestadorServico.Endereco != null)
@@ -1775,11 +1771,11 @@ namespace plugins
                 nfseDest.ValoresNfse.AliquotaSpecified = false;
                 nfseDest.ValoresNfse.ValorIssSpecified = false;
                 nfseDest.ValoresNfse.ValorLiquidoNfse = nfseOrig.Servico.Valores.ValorServicos -
-                    (nfseOrig.Servico.Valores.ValorPisSpecified ? 0 : nfseOrig.Servico.Valores.ValorPis) -
-                    (nfseOrig.Servico.Valores.ValorCofinsSpecified ? 0 : nfseOrig.Servico.Valores.ValorCofins) -
-                    (nfseOrig.Servico.Valores.ValorInssSpecified ? 0 : nfseOrig.Servico.Valores.ValorInss) -
-                    (nfseOrig.Servico.Valores.ValorIrSpecified ? 0 : nfseOrig.Servico.Valores.ValorIr) -
-                    (nfseOrig.Servico.Valores.ValorCsllSpecified ? 0 : nfseOrig.Servico.Valores.ValorCsll);
+                    (nfseOrig.Servico.Valores.ValorPisSpecified ? nfseOrig.Servico.Valores.ValorPis : 0) -
+                    (nfseOrig.Servico.Valores.ValorCofinsSpecified ? nfseOrig.Servico.Valores.ValorCofins : 0) -
+                    (nfseOrig.Servico.Valores.ValorInssSpecified ? nfseOrig.Servico.Valores.ValorInss : 0) -
+                    (nfseOrig.Servico.Valores.ValorIrSpecified ? nfseOrig.Servico.Valores.ValorIr : 0) -
+                    (nfseOrig.Servico.Valores.ValorCsllSpecified ? nfseOrig.Servico.Valores.ValorCsll : 0);
             }
             nfseDest.ValorCreditoSpecified = false;
             if (nfseOrig.PrestadorServico != null && nfseOrig.PrestadorServico.Endereco != null)
@@ -2193,9 +2189,8 @@ namespace plugins
             string data = System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
             string numero = "";
             // The number is reduced by retornaNumeroNfse when the numeroNotaPrefeitura flag is
-            // "s", which is the opposite branch from the one MontaCompNfse takes for the same
-            // flag.
-            if (CarregaParamNumeroNotaPrefeitura(cnpj))
+            // not "s", as in MontaCompNfse.
+            if (!CarregaParamNumeroNotaPrefeitura(cnpj))
                 numero = retornaNumeroNfse(numeroNfse);
             else
                 numero = numeroNfse;

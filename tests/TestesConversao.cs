@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Xml.Serialization;
 using nfsetipos;
 using plugins;
 using Xunit;
+using clrr = nfse_webiss_clrr.xsd;
 using cnfr = nfse_webiss_cnfr.xsd;
+using crpr = nfse_webiss_crpr.xsd;
 
 namespace tests
 {
@@ -67,16 +70,18 @@ namespace tests
             Assert.Equal("1", dest.Pedido.InfPedidoCancelamento.CodigoCancelamento);
         }
 
-        [Fact]
-        public void CancelarNfseRespostaComConfirmacao()
+        [Theory]
+        [InlineData(TestesNumeroNfse.CNPJ_N, "1")]
+        [InlineData(TestesNumeroNfse.CNPJ_S, "202600000000001")]
+        public void CancelarNfseRespostaComConfirmacao(string cnpj, string numero)
         {
             string resposta = new plugin_webiss().ConverteCancelarNfseRespostaOrig(
-                "<CancelarNfseResposta><Cancelamento><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse><Numero>123</Numero>" +
+                "<CancelarNfseResposta><Cancelamento><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse><Numero>202600000000001</Numero>" +
                 "</IdentificacaoNfse></InfPedidoCancelamento></Pedido></Confirmacao></Cancelamento></CancelarNfseResposta>",
-                Cancelamento("123", TestesNumeroNfse.CNPJ_S, 2800308));
+                Cancelamento("202600000000001", cnpj, 2800308));
 
             Assert.Contains("<RetCancelamento><NfseCancelamento versao=\"2.01\"><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse>" +
-                "<Numero>123</Numero><CpfCnpj><Cnpj>44555666000172</Cnpj></CpfCnpj><InscricaoMunicipal>12345</InscricaoMunicipal>" +
+                "<Numero>" + numero + "</Numero><CpfCnpj><Cnpj>" + cnpj + "</Cnpj></CpfCnpj><InscricaoMunicipal>12345</InscricaoMunicipal>" +
                 "<CodigoMunicipio>2800308</CodigoMunicipio></IdentificacaoNfse><CodigoCancelamento>2</CodigoCancelamento>", resposta);
         }
 
@@ -94,29 +99,29 @@ namespace tests
             Assert.DoesNotContain("RetCancelamento", resposta);
         }
 
+        /// <summary>
+        /// InfNfse do provedor, que o XmlSerializer lê nas classes de cada resposta
+        /// </summary>
+        private const string INF_NFSE = "<tcInfNfse><Numero>202600000000007</Numero><CodigoVerificacao>AB12CD</CodigoVerificacao>" +
+            "<DataEmissaoRps>2026-12-10T00:00:00</DataEmissaoRps><NaturezaOperacao>4</NaturezaOperacao><Competencia>202612</Competencia>" +
+            "<Servico><Valores><ValorServicos>1000</ValorServicos><ValorPis>6.50</ValorPis><ValorIr>15</ValorIr></Valores>" +
+            "<Discriminacao>Consultoria</Discriminacao><MunicipioPrestacaoServico>2800308</MunicipioPrestacaoServico></Servico>" +
+            "<TomadorServico><IdentificacaoTomador><CpfCnpj><Item>12345678909</Item><ItemElementName>Cpf</ItemElementName></CpfCnpj></IdentificacaoTomador></TomadorServico>" +
+            "<id>n1</id></tcInfNfse>";
+
+        public static T Le<T>(string xml)
+        {
+            return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
+        }
+
         [Fact]
         public void ConsultarNfseRespostaComListaNfse()
         {
-            cnfr.tcInfNfse inf = new cnfr.tcInfNfse();
-            inf.id = "n1";
-            inf.Numero = "202600000000007";
-            inf.CodigoVerificacao = "AB12CD";
-            inf.DataEmissaoRps = new DateTime(2026, 12, 10);
-            inf.Competencia = "202612";
-            inf.Servico = new cnfr.tcDadosServico();
-            inf.Servico.Discriminacao = "Consultoria";
-            inf.Servico.MunicipioPrestacaoServico = 2800308;
-            inf.NaturezaOperacao = 4;
-            inf.TomadorServico = new cnfr.tcDadosTomador();
-            inf.TomadorServico.IdentificacaoTomador = new cnfr.tcIdentificacaoTomador();
-            inf.TomadorServico.IdentificacaoTomador.CpfCnpj = new cnfr.tcCpfCnpj();
-            inf.TomadorServico.IdentificacaoTomador.CpfCnpj.Item = "12345678909";
-            inf.TomadorServico.IdentificacaoTomador.CpfCnpj.ItemElementName = cnfr.ItemChoiceType.Cpf;
             cnfr.ConsultarNfseResposta orig = new cnfr.ConsultarNfseResposta();
             orig.Item = new cnfr.ConsultarNfseRespostaListaNfse();
             ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse = new cnfr.tcCompNfse[] { new cnfr.tcCompNfse() };
             ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse = new cnfr.tcNfse();
-            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse.InfNfse = inf;
+            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse.InfNfse = Le<cnfr.tcInfNfse>(INF_NFSE);
 
             ConsultarNfseFaixaResposta dest = new plugin_webiss().ConverteConsultarNfseResposta(orig);
 
@@ -129,6 +134,52 @@ namespace tests
             Assert.Equal(2800308, decl.Servico.CodigoMunicipio);
             Assert.Equal(ItemChoiceType.Cpf, decl.Tomador.IdentificacaoTomador.CpfCnpj.ItemElementName);
             Assert.Equal("12345678909", decl.Tomador.IdentificacaoTomador.CpfCnpj.Item);
+        }
+
+        [Fact]
+        public void ValorLiquidoSubtraiAsRetencoesInformadas()
+        {
+            plugin_webiss plugin = new plugin_webiss();
+            clrr.ConsultarLoteRpsResposta lote = new clrr.ConsultarLoteRpsResposta();
+            lote.Item = new clrr.ConsultarLoteRpsRespostaListaNfse();
+            ((clrr.ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse = new clrr.tcCompNfse[] { new clrr.tcCompNfse() };
+            ((clrr.ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse[0].Nfse = new clrr.tcNfse();
+            ((clrr.ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse[0].Nfse.InfNfse = Le<clrr.tcInfNfse>(INF_NFSE);
+            crpr.ConsultarNfseRpsResposta rps = new crpr.ConsultarNfseRpsResposta();
+            rps.Item = new crpr.tcCompNfse();
+            ((crpr.tcCompNfse)rps.Item).Nfse = new crpr.tcNfse();
+            ((crpr.tcCompNfse)rps.Item).Nfse.InfNfse = Le<crpr.tcInfNfse>(INF_NFSE);
+            cnfr.ConsultarNfseResposta nfse = new cnfr.ConsultarNfseResposta();
+            nfse.Item = new cnfr.ConsultarNfseRespostaListaNfse();
+            ((cnfr.ConsultarNfseRespostaListaNfse)nfse.Item).CompNfse = new cnfr.tcCompNfse[] { new cnfr.tcCompNfse() };
+            ((cnfr.ConsultarNfseRespostaListaNfse)nfse.Item).CompNfse[0].Nfse = new cnfr.tcNfse();
+            ((cnfr.ConsultarNfseRespostaListaNfse)nfse.Item).CompNfse[0].Nfse.InfNfse = Le<cnfr.tcInfNfse>(INF_NFSE);
+
+            ConsultarLoteRpsResposta destLote = plugin.ConverteConsultarLoteRpsResposta(lote, "");
+
+            Assert.Equal(4, destLote.Situacao);
+            Assert.Equal(978.50M, ((ConsultarLoteRpsRespostaListaNfse)destLote.Item).CompNfse[0].Nfse.InfNfse.ValoresNfse.ValorLiquidoNfse);
+            Assert.Equal(978.50M, ((tcCompNfse)plugin.ConverteConsultarNfseRpsResposta(rps).Item).Nfse.InfNfse.ValoresNfse.ValorLiquidoNfse);
+            Assert.Equal(978.50M, ((ConsultarNfseFaixaRespostaListaNfse)plugin.ConverteConsultarNfseResposta(nfse).Item).CompNfse[0].Nfse.InfNfse.ValoresNfse.ValorLiquidoNfse);
+        }
+
+        [Fact]
+        public void ConsultarLoteRpsRespostaSemCodigoTomaOsDoXml()
+        {
+            clrr.ConsultarLoteRpsResposta orig = new clrr.ConsultarLoteRpsResposta();
+            clrr.ConsultarLoteRpsRespostaListaMensagemRetorno lista = new clrr.ConsultarLoteRpsRespostaListaMensagemRetorno();
+            lista.MensagemRetorno = new clrr.tcMensagemRetorno[] { new clrr.tcMensagemRetorno(), new clrr.tcMensagemRetorno() };
+            orig.Item = lista;
+
+            ConsultarLoteRpsResposta dest = new plugin_webiss().ConverteConsultarLoteRpsResposta(orig,
+                "<r><MensagemRetorno><Codigo>99999</Codigo><Mensagem>Lote em processamento</Mensagem></MensagemRetorno>" +
+                "<MensagemRetorno><Codigo>A02</Codigo><Mensagem>Aguarde o processamento</Mensagem></MensagemRetorno></r>");
+
+            Assert.Equal(2, dest.Situacao);
+            tcMensagemRetorno[] mensagens = ((ListaMensagemRetorno)dest.Item).MensagemRetorno;
+            Assert.Equal("Lote em processamento", mensagens[0].Mensagem);
+            Assert.Equal("A02", mensagens[1].Codigo);
+            Assert.Equal("Aguarde o processamento", mensagens[1].Mensagem);
         }
 
         [Fact]

@@ -188,6 +188,18 @@ namespace tests
         }
 
         [Fact]
+        public void TimeoutDoConfiguradorNoLog()
+        {
+            StringWriter log = new StringWriter();
+            TextWriter erro = Console.Error;
+            Console.SetError(log);
+            try { Envia(Lote("7", "15")); }
+            finally { Console.SetError(erro); }
+
+            Assert.Contains("Timeout original: 100000; alterado para: 30000", log.ToString());
+        }
+
+        [Fact]
         public void CancelarNfseConfirmaOPedido()
         {
             Envia(Lote("7", "15"));
