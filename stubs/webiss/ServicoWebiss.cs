@@ -107,19 +107,16 @@ namespace webiss
 
         private XmlElement Executa(string operacao, XmlElement pedido)
         {
-            lock (this)
+            switch (operacao)
             {
-                switch (operacao)
-                {
-                    case "RecepcionarLoteRps": return RecepcionarLoteRps(pedido);
-                    case "ConsultarSituacaoLoteRps": return ConsultarSituacaoLoteRps(pedido);
-                    case "ConsultarLoteRps": return ConsultarLoteRps(pedido);
-                    case "ConsultarNfsePorRps": return ConsultarNfsePorRps(pedido);
-                    case "ConsultarNfse": return ConsultarNfse(pedido);
-                    case "CancelarNfse": return CancelarNfse(pedido);
-                }
-                throw new InvalidOperationException("Operação desconhecida: " + operacao);
+                case "RecepcionarLoteRps": return RecepcionarLoteRps(pedido);
+                case "ConsultarSituacaoLoteRps": return ConsultarSituacaoLoteRps(pedido);
+                case "ConsultarLoteRps": return ConsultarLoteRps(pedido);
+                case "ConsultarNfsePorRps": return ConsultarNfsePorRps(pedido);
+                case "ConsultarNfse": return ConsultarNfse(pedido);
+                case "CancelarNfse": return CancelarNfse(pedido);
             }
+            throw new InvalidOperationException("Operação desconhecida: " + operacao);
         }
 
         #region operações
