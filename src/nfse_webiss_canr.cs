@@ -6,18 +6,25 @@
 namespace nfse_webiss_canr.xsd
 {
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.abrasf.org.br/nfse", IsNullable=false)]
     public partial class CancelarNfseResposta {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Cancelamento", typeof(tcCancelamentoNfse))]
+        [System.Xml.Serialization.XmlElementAttribute("ListaMensagemRetorno", typeof(CancelarNfseRespostaListaMensagemRetorno))]
         public object Item;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
     public partial class CancelarNfseRespostaListaMensagemRetorno {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("MensagemRetorno")]
         public tcMensagemRetorno[] MensagemRetorno;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcMensagemRetorno {
         /// <remarks/>
         public string Codigo;
@@ -26,12 +33,14 @@ namespace nfse_webiss_canr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcCancelamentoNfse {
         /// <remarks/>
         public tcConfirmacaoCancelamento Confirmacao;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcConfirmacaoCancelamento {
         /// <remarks/>
         public tcPedidoCancelamento Pedido;
@@ -40,28 +49,35 @@ namespace nfse_webiss_canr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcInfConfirmacaoCancelamento {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("DataHora", typeof(string))]
+        [System.Xml.Serialization.XmlElementAttribute("Sucesso", typeof(bool))]
         public object[] Items;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcPedidoCancelamento {
         /// <remarks/>
         public tcInfPedidoCancelamento InfPedidoCancelamento;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcInfPedidoCancelamento {
         /// <remarks/>
         public tcIdentificacaoNfse IdentificacaoNfse;
         /// <remarks/>
         public string CodigoCancelamento;
         /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute("Id")]
         public string id;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoNfse {
         /// <remarks/>
         public string Numero;

@@ -6,24 +6,33 @@
 namespace nfse_webiss_clrr.xsd
 {
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.abrasf.org.br/nfse", IsNullable=false)]
     public partial class ConsultarLoteRpsResposta {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("ListaMensagemRetorno", typeof(ConsultarLoteRpsRespostaListaMensagemRetorno))]
+        [System.Xml.Serialization.XmlElementAttribute("ListaNfse", typeof(ConsultarLoteRpsRespostaListaNfse))]
         public object Item;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
     public partial class ConsultarLoteRpsRespostaListaNfse {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("CompNfse")]
         public tcCompNfse[] CompNfse;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
     public partial class ConsultarLoteRpsRespostaListaMensagemRetorno {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("MensagemRetorno")]
         public tcMensagemRetorno[] MensagemRetorno;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcMensagemRetorno {
         /// <remarks/>
         public string Codigo;
@@ -32,18 +41,21 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcCompNfse {
         /// <remarks/>
         public tcNfse Nfse;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcNfse {
         /// <remarks/>
         public tcInfNfse InfNfse;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcInfNfse {
         /// <remarks/>
         public string Numero;
@@ -74,10 +86,12 @@ namespace nfse_webiss_clrr.xsd
         /// <remarks/>
         public tcIdentificacaoOrgaoGerador OrgaoGerador;
         /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute("Id")]
         public string id;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoRps {
         /// <remarks/>
         public string Numero;
@@ -88,6 +102,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcDadosServico {
         /// <remarks/>
         public tcValores Valores;
@@ -96,6 +111,7 @@ namespace nfse_webiss_clrr.xsd
         /// <remarks/>
         public int CodigoCnae;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CodigoCnaeSpecified;
         /// <remarks/>
         public string CodigoTributacaoMunicipio;
@@ -106,34 +122,41 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcValores {
         /// <remarks/>
         public decimal ValorServicos;
         /// <remarks/>
         public decimal ValorPis;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorPisSpecified;
         /// <remarks/>
         public decimal ValorCofins;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorCofinsSpecified;
         /// <remarks/>
         public decimal ValorInss;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorInssSpecified;
         /// <remarks/>
         public decimal ValorIr;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorIrSpecified;
         /// <remarks/>
         public decimal ValorCsll;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorCsllSpecified;
         /// <remarks/>
         public sbyte IssRetido;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcDadosPrestador {
         /// <remarks/>
         public tcIdentificacaoPrestador IdentificacaoPrestador;
@@ -142,6 +165,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoPrestador {
         /// <remarks/>
         public tcCpfCnpj CpfCnpj;
@@ -150,6 +174,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcDadosTomador {
         /// <remarks/>
         public tcIdentificacaoTomador IdentificacaoTomador;
@@ -162,6 +187,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoTomador {
         /// <remarks/>
         public tcCpfCnpj CpfCnpj;
@@ -170,6 +196,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoIntermediarioServico {
         /// <remarks/>
         public string RazaoSocial;
@@ -180,14 +207,20 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcCpfCnpj {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Cnpj", typeof(string))]
+        [System.Xml.Serialization.XmlElementAttribute("Cpf", typeof(string))]
+        [System.Xml.Serialization.XmlChoiceIdentifierAttribute("ItemElementName")]
         public string Item;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public ItemChoiceType ItemElementName;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse", IncludeInSchema=false)]
     public enum ItemChoiceType {
         /// <remarks/>
         Cnpj,
@@ -196,6 +229,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcEndereco {
         /// <remarks/>
         public string Endereco;
@@ -208,6 +242,7 @@ namespace nfse_webiss_clrr.xsd
         /// <remarks/>
         public int Cidade;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CidadeSpecified;
         /// <remarks/>
         public string Estado;
@@ -216,6 +251,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcContato {
         /// <remarks/>
         public string Telefone;
@@ -224,6 +260,7 @@ namespace nfse_webiss_clrr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoOrgaoGerador {
         /// <remarks/>
         public int CodigoMunicipio;

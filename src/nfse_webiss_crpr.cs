@@ -6,18 +6,25 @@
 namespace nfse_webiss_crpr.xsd
 {
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.abrasf.org.br/nfse", IsNullable=false)]
     public partial class ConsultarNfseRpsResposta {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("CompNfse", typeof(tcCompNfse))]
+        [System.Xml.Serialization.XmlElementAttribute("ListaMensagemRetorno", typeof(ConsultarNfseRpsRespostaListaMensagemRetorno))]
         public object Item;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.abrasf.org.br/nfse")]
     public partial class ConsultarNfseRpsRespostaListaMensagemRetorno {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("MensagemRetorno")]
         public tcMensagemRetorno[] MensagemRetorno;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcMensagemRetorno {
         /// <remarks/>
         public string Codigo;
@@ -26,18 +33,21 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcCompNfse {
         /// <remarks/>
         public tcNfse Nfse;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcNfse {
         /// <remarks/>
         public tcInfNfse InfNfse;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcInfNfse {
         /// <remarks/>
         public string Numero;
@@ -68,10 +78,12 @@ namespace nfse_webiss_crpr.xsd
         /// <remarks/>
         public tcIdentificacaoOrgaoGerador OrgaoGerador;
         /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute("Id")]
         public string id;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoRps {
         /// <remarks/>
         public string Numero;
@@ -82,6 +94,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcDadosServico {
         /// <remarks/>
         public tcValores Valores;
@@ -90,6 +103,7 @@ namespace nfse_webiss_crpr.xsd
         /// <remarks/>
         public int CodigoCnae;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CodigoCnaeSpecified;
         /// <remarks/>
         public string CodigoTributacaoMunicipio;
@@ -100,34 +114,41 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcValores {
         /// <remarks/>
         public decimal ValorServicos;
         /// <remarks/>
         public decimal ValorPis;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorPisSpecified;
         /// <remarks/>
         public decimal ValorCofins;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorCofinsSpecified;
         /// <remarks/>
         public decimal ValorInss;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorInssSpecified;
         /// <remarks/>
         public decimal ValorIr;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorIrSpecified;
         /// <remarks/>
         public decimal ValorCsll;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ValorCsllSpecified;
         /// <remarks/>
         public sbyte IssRetido;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcDadosPrestador {
         /// <remarks/>
         public tcIdentificacaoPrestador IdentificacaoPrestador;
@@ -136,6 +157,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoPrestador {
         /// <remarks/>
         public tcCpfCnpj CpfCnpj;
@@ -144,6 +166,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcDadosTomador {
         /// <remarks/>
         public tcIdentificacaoTomador IdentificacaoTomador;
@@ -156,6 +179,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoTomador {
         /// <remarks/>
         public tcCpfCnpj CpfCnpj;
@@ -164,6 +188,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoIntermediarioServico {
         /// <remarks/>
         public string RazaoSocial;
@@ -174,14 +199,20 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcCpfCnpj {
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Cnpj", typeof(string))]
+        [System.Xml.Serialization.XmlElementAttribute("Cpf", typeof(string))]
+        [System.Xml.Serialization.XmlChoiceIdentifierAttribute("ItemElementName")]
         public string Item;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public ItemChoiceType ItemElementName;
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse", IncludeInSchema=false)]
     public enum ItemChoiceType {
         /// <remarks/>
         Cnpj,
@@ -190,6 +221,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcEndereco {
         /// <remarks/>
         public string Endereco;
@@ -202,6 +234,7 @@ namespace nfse_webiss_crpr.xsd
         /// <remarks/>
         public int Cidade;
         /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CidadeSpecified;
         /// <remarks/>
         public string Estado;
@@ -210,6 +243,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcContato {
         /// <remarks/>
         public string Telefone;
@@ -218,6 +252,7 @@ namespace nfse_webiss_crpr.xsd
     }
 
     /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.abrasf.org.br/nfse")]
     public partial class tcIdentificacaoOrgaoGerador {
         /// <remarks/>
         public int CodigoMunicipio;

@@ -1325,7 +1325,7 @@ namespace plugins
                     dth = System.DateTime.Now.ToString("dd") + "/" + System.DateTime.Now.ToString("MM") + "/" + System.DateTime.Now.ToString("yyyy");
                     conf.DataHora = System.DateTime.ParseExact(dth, "dd/MM/yyyy", provider);
                 }
-                else { conf.DataHora = System.DateTime.ParseExact(dth, "dd/M/yyyy hh:mm:ss", provider); }
+                else { conf.DataHora = System.DateTime.ParseExact(dth, "dd/M/yyyy HH:mm:ss", provider); }
 
                 retCanc.NfseCancelamento[0].Confirmacao = conf;
                 dest.Item = retCanc;

@@ -4,9 +4,9 @@ using System.Xml.Serialization;
 using nfsetipos;
 using plugins;
 using Xunit;
+using canr = nfse_webiss_canr.xsd;
 using clrr = nfse_webiss_clrr.xsd;
 using cnfr = nfse_webiss_cnfr.xsd;
-using crpr = nfse_webiss_crpr.xsd;
 
 namespace tests
 {
@@ -100,14 +100,15 @@ namespace tests
         }
 
         /// <summary>
-        /// InfNfse do provedor, que o XmlSerializer lê nas classes de cada resposta
+        /// NFS-e do provedor, no namespace das respostas do WebISS
         /// </summary>
-        private const string INF_NFSE = "<tcInfNfse><Numero>202600000000007</Numero><CodigoVerificacao>AB12CD</CodigoVerificacao>" +
+        private const string NFSE = "<ConsultarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse\"><ListaNfse><CompNfse><Nfse><InfNfse Id=\"n1\">" +
+            "<Numero>202600000000007</Numero><CodigoVerificacao>AB12CD</CodigoVerificacao>" +
             "<DataEmissaoRps>2026-12-10T00:00:00</DataEmissaoRps><NaturezaOperacao>4</NaturezaOperacao><Competencia>202612</Competencia>" +
-            "<Servico><Valores><ValorServicos>1000</ValorServicos><ValorPis>6.50</ValorPis><ValorIr>15</ValorIr></Valores>" +
+            "<Servico><Valores><ValorServicos>1000</ValorServicos></Valores>" +
             "<Discriminacao>Consultoria</Discriminacao><MunicipioPrestacaoServico>2800308</MunicipioPrestacaoServico></Servico>" +
-            "<TomadorServico><IdentificacaoTomador><CpfCnpj><Item>12345678909</Item><ItemElementName>Cpf</ItemElementName></CpfCnpj></IdentificacaoTomador></TomadorServico>" +
-            "<id>n1</id></tcInfNfse>";
+            "<TomadorServico><IdentificacaoTomador><CpfCnpj><Cpf>12345678909</Cpf></CpfCnpj></IdentificacaoTomador></TomadorServico>" +
+            "</InfNfse></Nfse></CompNfse></ListaNfse></ConsultarNfseResposta>";
 
         public static T Le<T>(string xml)
         {
@@ -117,15 +118,10 @@ namespace tests
         [Fact]
         public void ConsultarNfseRespostaComListaNfse()
         {
-            cnfr.ConsultarNfseResposta orig = new cnfr.ConsultarNfseResposta();
-            orig.Item = new cnfr.ConsultarNfseRespostaListaNfse();
-            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse = new cnfr.tcCompNfse[] { new cnfr.tcCompNfse() };
-            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse = new cnfr.tcNfse();
-            ((cnfr.ConsultarNfseRespostaListaNfse)orig.Item).CompNfse[0].Nfse.InfNfse = Le<cnfr.tcInfNfse>(INF_NFSE);
-
-            ConsultarNfseFaixaResposta dest = new plugin_webiss().ConverteConsultarNfseResposta(orig);
+            ConsultarNfseFaixaResposta dest = new plugin_webiss().ConverteConsultarNfseResposta(Le<cnfr.ConsultarNfseResposta>(NFSE));
 
             tcInfNfse nfse = ((ConsultarNfseFaixaRespostaListaNfse)dest.Item).CompNfse[0].Nfse.InfNfse;
+            Assert.Equal("n1", nfse.Id);
             Assert.Equal("202600000000007", nfse.Numero);
             Assert.Equal("AB12CD", nfse.CodigoVerificacao);
             tcInfDeclaracaoPrestacaoServico decl = nfse.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico;
@@ -137,30 +133,17 @@ namespace tests
         }
 
         [Fact]
-        public void ValorLiquidoSubtraiAsRetencoesInformadas()
+        public void CancelarNfseRespostaComConfirmacaoDaTarde()
         {
-            plugin_webiss plugin = new plugin_webiss();
-            clrr.ConsultarLoteRpsResposta lote = new clrr.ConsultarLoteRpsResposta();
-            lote.Item = new clrr.ConsultarLoteRpsRespostaListaNfse();
-            ((clrr.ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse = new clrr.tcCompNfse[] { new clrr.tcCompNfse() };
-            ((clrr.ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse[0].Nfse = new clrr.tcNfse();
-            ((clrr.ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse[0].Nfse.InfNfse = Le<clrr.tcInfNfse>(INF_NFSE);
-            crpr.ConsultarNfseRpsResposta rps = new crpr.ConsultarNfseRpsResposta();
-            rps.Item = new crpr.tcCompNfse();
-            ((crpr.tcCompNfse)rps.Item).Nfse = new crpr.tcNfse();
-            ((crpr.tcCompNfse)rps.Item).Nfse.InfNfse = Le<crpr.tcInfNfse>(INF_NFSE);
-            cnfr.ConsultarNfseResposta nfse = new cnfr.ConsultarNfseResposta();
-            nfse.Item = new cnfr.ConsultarNfseRespostaListaNfse();
-            ((cnfr.ConsultarNfseRespostaListaNfse)nfse.Item).CompNfse = new cnfr.tcCompNfse[] { new cnfr.tcCompNfse() };
-            ((cnfr.ConsultarNfseRespostaListaNfse)nfse.Item).CompNfse[0].Nfse = new cnfr.tcNfse();
-            ((cnfr.ConsultarNfseRespostaListaNfse)nfse.Item).CompNfse[0].Nfse.InfNfse = Le<cnfr.tcInfNfse>(INF_NFSE);
+            CancelarNfseResposta dest = new plugin_webiss().ConverteCancelarNfseResposta(Le<canr.CancelarNfseResposta>(
+                "<CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse\"><Cancelamento><Confirmacao><Pedido><InfPedidoCancelamento Id=\"c1\">" +
+                "<IdentificacaoNfse><Numero>202600000000001</Numero></IdentificacaoNfse><CodigoCancelamento>1</CodigoCancelamento></InfPedidoCancelamento></Pedido>" +
+                "<InfConfirmacaoCancelamento><Sucesso>true</Sucesso><DataHora>13/12/2026 14:05:00</DataHora></InfConfirmacaoCancelamento>" +
+                "</Confirmacao></Cancelamento></CancelarNfseResposta>"));
 
-            ConsultarLoteRpsResposta destLote = plugin.ConverteConsultarLoteRpsResposta(lote, "");
-
-            Assert.Equal(4, destLote.Situacao);
-            Assert.Equal(978.50M, ((ConsultarLoteRpsRespostaListaNfse)destLote.Item).CompNfse[0].Nfse.InfNfse.ValoresNfse.ValorLiquidoNfse);
-            Assert.Equal(978.50M, ((tcCompNfse)plugin.ConverteConsultarNfseRpsResposta(rps).Item).Nfse.InfNfse.ValoresNfse.ValorLiquidoNfse);
-            Assert.Equal(978.50M, ((ConsultarNfseFaixaRespostaListaNfse)plugin.ConverteConsultarNfseResposta(nfse).Item).CompNfse[0].Nfse.InfNfse.ValoresNfse.ValorLiquidoNfse);
+            tcConfirmacaoCancelamento conf = ((RetCancelamento)dest.Item).NfseCancelamento[0].Confirmacao;
+            Assert.Equal(new DateTime(2026, 12, 13, 14, 5, 0), conf.DataHora);
+            Assert.Equal("c1", conf.Pedido.InfPedidoCancelamento.Id);
         }
 
         [Fact]

@@ -4,8 +4,13 @@ using System.Net;
 using System.Net.Sockets;
 using nfsetipos;
 using plugins;
+using proxy_webiss;
 using webiss;
 using Xunit;
+using canr = nfse_webiss_canr.xsd;
+using clrr = nfse_webiss_clrr.xsd;
+using cnfr = nfse_webiss_cnfr.xsd;
+using crpr = nfse_webiss_crpr.xsd;
 
 namespace tests
 {
@@ -185,6 +190,69 @@ namespace tests
             Assert.Contains("<ConsultarNfseFaixaResposta", resposta);
             Assert.Contains("<ListaNfse><CompNfse><Nfse versao=\"2.00\"><InfNfse><Numero>2</Numero>", resposta);
             Assert.Contains("<IdentificacaoRps><Numero>16</Numero>", resposta);
+        }
+
+        /// <summary>
+        /// A NFS-e do RPS 15 convertida: números, valor líquido sem o PIS e o IR retidos e o tomador
+        /// </summary>
+        private static void ConfereNota(tcInfNfse nfse)
+        {
+            Assert.Equal("202600000000001", nfse.Numero);
+            Assert.Equal(978.50M, nfse.ValoresNfse.ValorLiquidoNfse);
+            tcInfDeclaracaoPrestacaoServico decl = nfse.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico;
+            Assert.Equal("15", decl.Rps.IdentificacaoRps.Numero);
+            Assert.Equal(CNPJ, decl.Prestador.CpfCnpj.Item);
+            Assert.Equal("44555666000172", decl.Tomador.IdentificacaoTomador.CpfCnpj.Item);
+            Assert.Equal(2802106, decl.Tomador.Endereco.CodigoMunicipio);
+            Assert.Equal("SE", decl.Tomador.Endereco.Uf);
+        }
+
+        [Fact]
+        public void RespostasLidasNasClassesDoWebissSaoConvertidas()
+        {
+            BeltaroEnviarLoteRpsEnvio envio = Lote("7", "15");
+            tcInfDeclaracaoPrestacaoServico inf = envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico;
+            inf.Servico.Valores.ValorPis = 6.50M;
+            inf.Servico.Valores.ValorIr = 15;
+            inf.Tomador = new tcDadosTomador();
+            inf.Tomador.IdentificacaoTomador = new tcIdentificacaoTomador();
+            inf.Tomador.IdentificacaoTomador.CpfCnpj = new tcCpfCnpj();
+            inf.Tomador.IdentificacaoTomador.CpfCnpj.Item = "44555666000172";
+            inf.Tomador.Endereco = new tcEndereco();
+            inf.Tomador.Endereco.CodigoMunicipio = 2802106;
+            inf.Tomador.Endereco.CodigoMunicipioSpecified = true;
+            inf.Tomador.Endereco.Uf = "SE";
+            inf.Tomador.Endereco.Cep = "49200000";
+            Envia(envio);
+            Envia(Lote("8", "15"));
+            NfseServices nfse = new NfseServices();
+            nfse.Url = url;
+            string prestador = "<Prestador><Cnpj>" + CNPJ + "</Cnpj><InscricaoMunicipal>12345</InscricaoMunicipal></Prestador>";
+
+            string resp = nfse.ConsultarLoteRps("", "<ConsultarLoteRpsEnvio>" + prestador + "<Protocolo>1</Protocolo></ConsultarLoteRpsEnvio>");
+            ConsultarLoteRpsResposta lote = plugin.ConverteConsultarLoteRpsResposta(TestesConversao.Le<clrr.ConsultarLoteRpsResposta>(resp), resp);
+            Assert.Equal(4, lote.Situacao);
+            ConfereNota(((ConsultarLoteRpsRespostaListaNfse)lote.Item).CompNfse[0].Nfse.InfNfse);
+
+            resp = nfse.ConsultarLoteRps("", "<ConsultarLoteRpsEnvio>" + prestador + "<Protocolo>2</Protocolo></ConsultarLoteRpsEnvio>");
+            lote = plugin.ConverteConsultarLoteRpsResposta(TestesConversao.Le<clrr.ConsultarLoteRpsResposta>(resp), resp);
+            Assert.Equal(3, lote.Situacao);
+            Assert.Equal("E10", ((ListaMensagemRetorno)lote.Item).MensagemRetorno[0].Codigo);
+            Assert.Equal("RPS 15-A-1 já informado.", ((ListaMensagemRetorno)lote.Item).MensagemRetorno[0].Mensagem);
+
+            ConfereNota(((tcCompNfse)plugin.ConverteConsultarNfseRpsResposta(TestesConversao.Le<crpr.ConsultarNfseRpsResposta>(nfse.ConsultarNfsePorRps("",
+                "<ConsultarNfseRpsEnvio><IdentificacaoRps><Numero>15</Numero><Serie>A</Serie><Tipo>1</Tipo></IdentificacaoRps>" + prestador + "</ConsultarNfseRpsEnvio>"))).Item).Nfse.InfNfse);
+            ConfereNota(((ConsultarNfseFaixaRespostaListaNfse)plugin.ConverteConsultarNfseResposta(TestesConversao.Le<cnfr.ConsultarNfseResposta>(nfse.ConsultarNfse("",
+                "<ConsultarNfseEnvio>" + prestador + "<NumeroNfse>202600000000001</NumeroNfse></ConsultarNfseEnvio>"))).Item).CompNfse[0].Nfse.InfNfse);
+
+            CancelarNfseResposta cancelamento = plugin.ConverteCancelarNfseResposta(TestesConversao.Le<canr.CancelarNfseResposta>(nfse.CancelarNfse("",
+                "<CancelarNfseEnvio><Pedido><InfPedidoCancelamento Id=\"202600000000001\"><IdentificacaoNfse><Numero>202600000000001</Numero><Cnpj>" + CNPJ +
+                "</Cnpj><InscricaoMunicipal>12345</InscricaoMunicipal><CodigoMunicipio>2800308</CodigoMunicipio></IdentificacaoNfse>" +
+                "<CodigoCancelamento>1</CodigoCancelamento></InfPedidoCancelamento></Pedido></CancelarNfseEnvio>")));
+            tcConfirmacaoCancelamento conf = ((RetCancelamento)cancelamento.Item).NfseCancelamento[0].Confirmacao;
+            Assert.Equal("202600000000001", conf.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
+            Assert.Equal(CNPJ, conf.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item);
+            Assert.Equal(DateTime.Today, conf.DataHora.Date);
         }
 
         [Fact]

@@ -235,12 +235,10 @@ namespace webiss
             nota.Cancelada = true;
             XmlElement confirmacao = Elemento(Elemento(resposta, "Cancelamento", null), "Confirmacao", null);
             confirmacao.SetAttribute("Id", "C" + nota.Numero);
-            XmlElement copia = Elemento(confirmacao, "Pedido", null);
-            foreach (XmlNode filho in pedidoCancelamento.ChildNodes)
-                copia.AppendChild(resposta.OwnerDocument.ImportNode(filho, true));
+            Copia(confirmacao, pedidoCancelamento, "Pedido");
             XmlElement inf = Elemento(confirmacao, "InfConfirmacaoCancelamento", null);
             Elemento(inf, "Sucesso", "true");
-            Elemento(inf, "DataHora", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"));
+            Elemento(inf, "DataHora", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
             return resposta;
         }
 
@@ -278,9 +276,11 @@ namespace webiss
             if (anterior != null)
                 Elemento(inf, "NfseSubstituida", anterior.Numero);
 
-            Copia(inf, Filho(infRps, "Servico"), "Servico");
-            Copia(Elemento(inf, "PrestadorServico", null), Filho(infRps, "Prestador"), "IdentificacaoPrestador");
-            Copia(inf, Filho(infRps, "Tomador"), "TomadorServico");
+            Copia(inf, Filho(infRps, "Servico"), "Servico", "CodigoMunicipio", "MunicipioPrestacaoServico");
+            XmlElement prestador = Elemento(Elemento(inf, "PrestadorServico", null), "IdentificacaoPrestador", null);
+            Elemento(Elemento(prestador, "CpfCnpj", null), "Cnpj", Texto(infRps, "Prestador/Cnpj"));
+            Elemento(prestador, "InscricaoMunicipal", Texto(infRps, "Prestador/InscricaoMunicipal"));
+            Copia(inf, Filho(infRps, "Tomador"), "TomadorServico", "CodigoMunicipio", "Cidade", "Uf", "Estado");
             return nota;
         }
 
@@ -351,14 +351,25 @@ namespace webiss
         }
 
         /// <summary>
-        /// Copia o conteúdo de "origem" para um novo elemento "nome" em "pai", quando há origem
+        /// Copia "origem" para um novo elemento "nome" em "pai", quando há origem, com o Id e os
+        /// elementos no namespace da resposta; "trocas" são pares (nome no pedido, nome na resposta)
         /// </summary>
-        private static void Copia(XmlNode pai, XmlNode origem, string nome)
+        private static void Copia(XmlNode pai, XmlNode origem, string nome, params string[] trocas)
         {
             if (origem == null) return;
             XmlElement destino = Elemento(pai, nome, null);
+            XmlAttribute id = origem.Attributes["Id"];
+            if (id != null) destino.SetAttribute("Id", id.Value);
             foreach (XmlNode filho in origem.ChildNodes)
-                destino.AppendChild(pai.OwnerDocument.ImportNode(filho, true));
+            {
+                if (filho.NodeType != XmlNodeType.Element)
+                {
+                    destino.AppendChild(pai.OwnerDocument.ImportNode(filho, true));
+                    continue;
+                }
+                int i = Array.IndexOf(trocas, filho.LocalName);
+                Copia(destino, filho, i >= 0 && i % 2 == 0 ? trocas[i + 1] : filho.LocalName, trocas);
+            }
         }
 
         private static void Mensagem(XmlNode lista, string codigo, string mensagem, string correcao)
