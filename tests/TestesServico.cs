@@ -252,7 +252,7 @@ namespace tests
             tcConfirmacaoCancelamento conf = ((RetCancelamento)cancelamento.Item).NfseCancelamento[0].Confirmacao;
             Assert.Equal("202600000000001", conf.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
             Assert.Equal(CNPJ, conf.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item);
-            Assert.Equal(DateTime.Today, conf.DataHora.Date);
+            Assert.Equal("202600000000001", conf.Pedido.InfPedidoCancelamento.Id);
         }
 
         [Fact]
