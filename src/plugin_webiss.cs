@@ -137,8 +137,6 @@ namespace plugins
 
 			Log.WriteLine("RESPOSTA\r\n" + resp);
 
-			xmlDoc.LoadXml(resp);
-
             XmlDocument resultXml = new XmlDocument();
             resultXml.XmlResolver = null;
             XmlNodeList protocoloDocumento = null;
@@ -149,6 +147,7 @@ namespace plugins
             XmlNodeList xMensagemDetalhe = null;
             try
             {
+                xmlDoc.LoadXml(resp);
                 resultXml.LoadXml(resp);
                 protocoloDocumento = resultXml.GetElementsByTagName("Protocolo", "*");
                 numeroLote = resultXml.GetElementsByTagName("NumeroLote", "*");
@@ -178,15 +177,20 @@ namespace plugins
                     foreach (XmlNode xRetorno in xMensagem)
                     {
                         mensagem += "<MensagemRetorno>" +
-                                    "<Codigo>" + xRetorno.ChildNodes.Item(0).InnerText + "</Codigo>" +
-                                    "<Mensagem>" + xRetorno.ChildNodes.Item(1).InnerText + "</Mensagem>" +
-                                    "<Correcao>" + xRetorno.ChildNodes.Item(2).InnerText + "</Correcao>" +
+                                    "<Codigo>" + System.Security.SecurityElement.Escape(xRetorno.ChildNodes.Item(0).InnerText) + "</Codigo>" +
+                                    "<Mensagem>" + System.Security.SecurityElement.Escape(xRetorno.ChildNodes.Item(1).InnerText) + "</Mensagem>" +
+                                    "<Correcao>" + System.Security.SecurityElement.Escape(xRetorno.ChildNodes.Item(2).InnerText) + "</Correcao>" +
                                     "</MensagemRetorno>";
                     }
                     resposta = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" +
                                 "<EnviarLoteRpsResposta xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
                                 "<ListaMensagemRetorno>" + mensagem + "</ListaMensagemRetorno>" +
                                 "</EnviarLoteRpsResposta>";
+                }
+                else
+                {
+                    // Neither Protocolo nor MensagemRetorno: the catch answers E99.
+                    throw new System.Exception("Resposta sem Protocolo e sem MensagemRetorno");
                 }
             }
             catch (System.Exception ex)
@@ -397,9 +401,9 @@ namespace plugins
                         resp = "";
                         foreach (XmlNode n in nl)
                         {
-                            resp += "<MensagemRetorno><Codigo>" + n.ChildNodes.Item(0).InnerText + "</Codigo>" +
-                                "<Mensagem>" + n.ChildNodes.Item(1).InnerText + "</Mensagem>" +
-                                "<Correcao>" + n.ChildNodes.Item(2).InnerText + "</Correcao></MensagemRetorno>";
+                            resp += "<MensagemRetorno><Codigo>" + System.Security.SecurityElement.Escape(n.ChildNodes.Item(0).InnerText) + "</Codigo>" +
+                                "<Mensagem>" + System.Security.SecurityElement.Escape(n.ChildNodes.Item(1).InnerText) + "</Mensagem>" +
+                                "<Correcao>" + System.Security.SecurityElement.Escape(n.ChildNodes.Item(2).InnerText) + "</Correcao></MensagemRetorno>";
                             // Error codes A02 and E4 are reported as situation 2 (not yet
                             // processed) instead of 3, so the caller polls again.
                             if (n.ChildNodes.Item(0).InnerText.Equals("A02") || n.ChildNodes.Item(0).InnerText.Equals("E4")) situacao = "2";
@@ -501,9 +505,9 @@ namespace plugins
                     resp = "";
                     foreach (XmlNode n in nl)
                     {
-                        string cod = n.ChildNodes.Item(0) != null ? n.ChildNodes.Item(0).InnerText : "";
-                        string msg = n.ChildNodes.Item(1) != null ? n.ChildNodes.Item(1).InnerText : "";
-                        string corr = n.ChildNodes.Item(2) != null ? n.ChildNodes.Item(2).InnerText : "";
+                        string cod = n.ChildNodes.Item(0) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(0).InnerText) : "";
+                        string msg = n.ChildNodes.Item(1) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(1).InnerText) : "";
+                        string corr = n.ChildNodes.Item(2) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(2).InnerText) : "";
 
                         resp += "<MensagemRetorno><Codigo>" + cod + "</Codigo>" +
                             "<Mensagem>" + msg + "</Mensagem>" +
@@ -599,9 +603,9 @@ namespace plugins
                     resp = "";
                     foreach (XmlNode n in nl)
                     {
-                        string cod = n.ChildNodes.Item(0) != null ? n.ChildNodes.Item(0).InnerText : "";
-                        string msg = n.ChildNodes.Item(1) != null ? n.ChildNodes.Item(1).InnerText : "";
-                        string corr = n.ChildNodes.Item(2) != null ? n.ChildNodes.Item(2).InnerText : "";
+                        string cod = n.ChildNodes.Item(0) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(0).InnerText) : "";
+                        string msg = n.ChildNodes.Item(1) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(1).InnerText) : "";
+                        string corr = n.ChildNodes.Item(2) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(2).InnerText) : "";
 
                         // When the provider sends a message with an empty Mensagem, the code is
                         // moved into Mensagem and Codigo becomes E99. Correcao is left out when it
@@ -966,7 +970,7 @@ namespace plugins
                     {
                         // Uf "EX" marks a foreign taker. For a foreign taker, IdentificacaoTomador
                         // is left out entirely.
-                        if (infRps.Tomador.Endereco.Uf.ToUpper().Equals("EX"))
+                        if (infRps.Tomador.Endereco.Uf != null && infRps.Tomador.Endereco.Uf.ToUpper().Equals("EX"))
                         {
                             estrangeiro = "S";
                         }
@@ -1372,8 +1376,9 @@ namespace plugins
                     if (xCodigo[0].InnerText == "99999")
                     {
                         Situacao = 2;
-                        // The message index i picks both the Codigo and the Mensagem.
-                        dest.MensagemRetorno[i].Codigo = xCodigo[i].InnerText;
+                        // The message index i picks both the Codigo and the Mensagem; past the last
+                        // Codigo element the message keeps no code.
+                        if (xCodigo[i] != null) dest.MensagemRetorno[i].Codigo = xCodigo[i].InnerText;
                         dest.MensagemRetorno[i].Mensagem = xMensagem[i].InnerText;
                     }
                 }
@@ -2120,9 +2125,9 @@ namespace plugins
                     respPref = "";
                     foreach (XmlNode n in nl)
                     {
-                        string cod = n.ChildNodes.Item(0)!=null? n.ChildNodes.Item(0).InnerText : "";
-                        string msg = n.ChildNodes.Item(1) != null ? n.ChildNodes.Item(1).InnerText : "";
-                        string corr = n.ChildNodes.Item(2) != null ? n.ChildNodes.Item(2).InnerText : "";
+                        string cod = n.ChildNodes.Item(0)!=null? System.Security.SecurityElement.Escape(n.ChildNodes.Item(0).InnerText) : "";
+                        string msg = n.ChildNodes.Item(1) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(1).InnerText) : "";
+                        string corr = n.ChildNodes.Item(2) != null ? System.Security.SecurityElement.Escape(n.ChildNodes.Item(2).InnerText) : "";
 
                         respPref += "<MensagemRetorno><Codigo>" + cod + "</Codigo>" +
                             "<Mensagem>" + msg + "</Mensagem>" +
