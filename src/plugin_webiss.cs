@@ -84,25 +84,25 @@ namespace plugins
             l.Seek(0, System.IO.SeekOrigin.Begin);
             byte[] aRetorno = new byte[l.Length];
             l.Read(aRetorno, 0, (int)l.Length);
-            string cnpj = System.Text.Encoding.UTF8.GetString(aRetorno);
+            string xmlEnvio = System.Text.Encoding.UTF8.GetString(aRetorno);
 
-            Log.WriteLine("ENVIO convertido\r\n" + cnpj);
+            Log.WriteLine("ENVIO convertido\r\n" + xmlEnvio);
 
             // The serializer emits the provider schema namespaces. The complex-types namespace is
             // removed and the root namespace is replaced with the ABRASF one that the service
             // expects.
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
 
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_enviar_lote_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_enviar_lote_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
 
-            Log.WriteLine("ENVIO alterado\r\n" + cnpj);
+            Log.WriteLine("ENVIO alterado\r\n" + xmlEnvio);
 
             // Loading the XML checks that the edited text is well-formed before sending, and
             // OuterXml drops the XML declaration the serializer emitted.
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
-            xmlDoc.LoadXml(cnpj);
-            cnpj = xmlDoc.OuterXml;
+            xmlDoc.LoadXml(xmlEnvio);
+            xmlEnvio = xmlDoc.OuterXml;
             
 
             NfseServices nfse = new NfseServices();
@@ -133,7 +133,7 @@ namespace plugins
 
 			// The SOAP call sits outside the try, so transport or SOAP exceptions reach the
 			// gateway caller instead of becoming an E99 response.
-			string resp = nfse.RecepcionarLoteRps(CABECALHO, cnpj);
+			string resp = nfse.RecepcionarLoteRps(CABECALHO, xmlEnvio);
 
 			Log.WriteLine("RESPOSTA\r\n" + resp);
 
@@ -346,13 +346,13 @@ namespace plugins
                 s.Seek(0, System.IO.SeekOrigin.Begin);
                 byte[] aRetorno = new byte[s.Length];
                 s.Read(aRetorno, 0, (int)s.Length);
-                string cnpj = System.Text.Encoding.UTF8.GetString(aRetorno);
-                cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
-                cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_lote_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
-                Log.WriteLine("ENVIO convertido\r\n" + cnpj);
+                string xmlEnvio = System.Text.Encoding.UTF8.GetString(aRetorno);
+                xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
+                xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_lote_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
+                Log.WriteLine("ENVIO convertido\r\n" + xmlEnvio);
 
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(cnpj);
+                xmlDoc.LoadXml(xmlEnvio);
 
                 NfseServices nfse = new NfseServices();
 
@@ -375,7 +375,7 @@ namespace plugins
                     nfse.Timeout = timeout;
                 }
 
-                string resp = nfse.ConsultarLoteRps(CABECALHO, cnpj);
+                string resp = nfse.ConsultarLoteRps(CABECALHO, xmlEnvio);
 
                 Log.WriteLine("RESPOSTA\r\n" + resp);
 
@@ -452,13 +452,13 @@ namespace plugins
             s.Seek(0, SeekOrigin.Begin);
             byte[] aRetorno = new byte[s.Length];
             s.Read(aRetorno, 0, (int)s.Length);
-            string cnpj = Encoding.UTF8.GetString(aRetorno);
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_nfse_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
-            Log.WriteLine("ENVIO convertido\r\n" + cnpj);
+            string xmlEnvio = Encoding.UTF8.GetString(aRetorno);
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_nfse_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
+            Log.WriteLine("ENVIO convertido\r\n" + xmlEnvio);
 
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml(cnpj);
+            xmlDoc.LoadXml(xmlEnvio);
             
 
             NfseServices nfse = new NfseServices();
@@ -482,7 +482,7 @@ namespace plugins
                 nfse.Timeout = timeout;
             }
 
-            string resp = nfse.ConsultarNfsePorRps(CABECALHO, cnpj);
+            string resp = nfse.ConsultarNfsePorRps(CABECALHO, xmlEnvio);
 
             Log.WriteLine("RESPOSTA\r\n" + resp);
 
@@ -551,13 +551,13 @@ namespace plugins
             s.Seek(0, SeekOrigin.Begin);
             byte[] aRetorno = new byte[s.Length];
             s.Read(aRetorno, 0, (int)s.Length);
-            string cnpj = Encoding.UTF8.GetString(aRetorno);
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_nfse_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
-            Log.WriteLine("ENVIO convertido\r\n" + cnpj);
+            string xmlEnvio = Encoding.UTF8.GetString(aRetorno);
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_nfse_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
+            Log.WriteLine("ENVIO convertido\r\n" + xmlEnvio);
 
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml(cnpj);
+            xmlDoc.LoadXml(xmlEnvio);
 
 
             NfseServices nfse = new NfseServices();
@@ -581,7 +581,7 @@ namespace plugins
                 nfse.Timeout = timeout;
             }
 
-            string resp = nfse.ConsultarNfse(CABECALHO, cnpj);
+            string resp = nfse.ConsultarNfse(CABECALHO, xmlEnvio);
 
             Log.WriteLine("RESPOSTA\r\n" + resp);
 
@@ -654,17 +654,17 @@ namespace plugins
             s.Seek(0, SeekOrigin.Begin);
             byte[] aRetorno = new byte[s.Length];
             s.Read(aRetorno, 0, (int)s.Length);
-            string cnpj = Encoding.UTF8.GetString(aRetorno);
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_cancelar_nfse_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
+            string xmlEnvio = Encoding.UTF8.GetString(aRetorno);
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_cancelar_nfse_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
             // Removes the empty default-namespace declarations the serializer leaves on child
             // elements, which would otherwise take them out of the ABRASF namespace.
-            cnpj = cnpj.Replace(" xmlns=\"\"", "");
-            Log.WriteLine("ENVIO convertido\r\n" + cnpj);
+            xmlEnvio = xmlEnvio.Replace(" xmlns=\"\"", "");
+            Log.WriteLine("ENVIO convertido\r\n" + xmlEnvio);
 
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml(cnpj);
-            Log.WriteLine("ENVIO assinado\r\n" + cnpj);
+            xmlDoc.LoadXml(xmlEnvio);
+            Log.WriteLine("ENVIO assinado\r\n" + xmlEnvio);
 
             NfseServices nfse = new NfseServices();
 
@@ -687,7 +687,7 @@ namespace plugins
                 nfse.Timeout = timeout;
             }
 
-            string resp = nfse.CancelarNfse(CABECALHO, cnpj);
+            string resp = nfse.CancelarNfse(CABECALHO, xmlEnvio);
 
             Log.WriteLine("RESPOSTA\r\n" + resp);
 
@@ -717,10 +717,10 @@ namespace plugins
             s.Seek(0, System.IO.SeekOrigin.Begin);
             byte[] aRetorno = new byte[s.Length];
             s.Read(aRetorno, 0, (int)s.Length);
-            string cnpj = Encoding.UTF8.GetString(aRetorno);
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
-            cnpj = cnpj.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_situacao_lote_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
-            Log.WriteLine("ENVIO CONSULTA SITUACAO\r\n" + cnpj);
+            string xmlEnvio = Encoding.UTF8.GetString(aRetorno);
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/tipos_complexos.xsd\"", "");
+            xmlEnvio = xmlEnvio.Replace("xmlns=\"http://www.issnetonline.com.br/webserviceabrasf/vsd/servico_consultar_situacao_lote_rps_envio.xsd\"", "xmlns=\"http://www.abrasf.org.br/nfse\"");
+            Log.WriteLine("ENVIO CONSULTA SITUACAO\r\n" + xmlEnvio);
 
             NfseServices nfse = new NfseServices();
 
@@ -743,7 +743,7 @@ namespace plugins
                 nfse.Timeout = timeout;
             }
 
-            string resp = nfse.ConsultarSituacaoLoteRps(CABECALHO, cnpj);
+            string resp = nfse.ConsultarSituacaoLoteRps(CABECALHO, xmlEnvio);
 
             Log.WriteLine("RESPOSTA CONSULTA SITUACAO\r\n" + resp);
 
