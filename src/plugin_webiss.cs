@@ -78,12 +78,12 @@ namespace plugins
 
             // The 512000 value is only the initial capacity of the MemoryStream; the stream grows
             // if the serialized XML is larger.
-            System.IO.Stream l = new System.IO.MemoryStream(512000);
-            System.Xml.Serialization.XmlSerializer s = new System.Xml.Serialization.XmlSerializer(typeof(nfse_webiss_elre.xsd.EnviarLoteRpsEnvio));
-            s.Serialize(l, novolote);
-            l.Seek(0, System.IO.SeekOrigin.Begin);
-            byte[] aRetorno = new byte[l.Length];
-            l.Read(aRetorno, 0, (int)l.Length);
+            System.IO.Stream s = new System.IO.MemoryStream(512000);
+            System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(nfse_webiss_elre.xsd.EnviarLoteRpsEnvio));
+            xs.Serialize(s, novolote);
+            s.Seek(0, System.IO.SeekOrigin.Begin);
+            byte[] aRetorno = new byte[s.Length];
+            s.Read(aRetorno, 0, (int)s.Length);
             string xmlEnvio = System.Text.Encoding.UTF8.GetString(aRetorno);
 
             Log.WriteLine("ENVIO convertido\r\n" + xmlEnvio);
