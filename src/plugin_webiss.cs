@@ -143,18 +143,13 @@ namespace plugins
             XmlNodeList numeroLote = null;
             XmlNodeList dataRecebimento = null;
             XmlNodeList xMensagem = null;
-            XmlNodeList xCodigo = null;
-            XmlNodeList xMensagemDetalhe = null;
             try
             {
-                xmlDoc.LoadXml(resp);
                 resultXml.LoadXml(resp);
                 protocoloDocumento = resultXml.GetElementsByTagName("Protocolo", "*");
                 numeroLote = resultXml.GetElementsByTagName("NumeroLote", "*");
                 dataRecebimento = resultXml.GetElementsByTagName("DataRecebimento", "*");
                 xMensagem = resultXml.GetElementsByTagName("MensagemRetorno", "*");
-                xCodigo = resultXml.GetElementsByTagName("Codigo", "*");
-                xMensagemDetalhe = resultXml.GetElementsByTagName("Mensagem", "*");
 
 
                 // A Protocolo in the reply means the lot was accepted; its NumeroLote and
@@ -1504,7 +1499,6 @@ namespace plugins
             }   
 
             //modificação de data
-            string data = nfseOrig.DataEmissaoRps.ToString("dd/MM/yyyy");
             System.Globalization.CultureInfo provider = System.Globalization.CultureInfo.InvariantCulture;
 
             infDest.Rps.DataEmissao = System.DateTime.ParseExact(nfseOrig.DataEmissaoRps.ToString("dd/MM/yyyy"), "dd/MM/yyyy", provider);
