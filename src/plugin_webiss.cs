@@ -1922,7 +1922,7 @@ namespace plugins
             XmlNodeList numeroNfse = outdoc.GetElementsByTagName("Numero", "*");
 
             XmlNodeList identificacaoRps = outdoc.GetElementsByTagName("IdentificacaoRps", "*");
-            XmlNodeList dataEmissaoRps = outdoc.GetElementsByTagName("InfDeclaracaoPrestacaoServico", "*");
+            XmlNodeList listaInfDeclaracao = outdoc.GetElementsByTagName("InfDeclaracaoPrestacaoServico", "*");
             XmlNodeList listaDataEmissao = outdoc.GetElementsByTagName("DataEmissaoRps", "*");
             XmlNodeList listaOptanteSN = outdoc.GetElementsByTagName("OptanteSimplesNacional", "*");
             XmlNodeList listaSubstituida = outdoc.GetElementsByTagName("NfseSubstituida", "*");
@@ -1941,11 +1941,11 @@ namespace plugins
             else
                 numero = numeroNfse[0].InnerText;
 
-            if (dataEmissaoRps != null && dataEmissaoRps.Count > 0)
+            if (listaInfDeclaracao != null && listaInfDeclaracao.Count > 0)
             {
                 // The second child of InfDeclaracaoPrestacaoServico is taken as the RPS date,
                 // which relies on the provider's element order.
-                data = dataEmissaoRps[0].ChildNodes[1].InnerText;
+                data = listaInfDeclaracao[0].ChildNodes[1].InnerText;
             }
             else
             {
